@@ -6,8 +6,8 @@ using System.Xml;
 namespace FennoTra {
     class Program {
         private static string site_root = @"D:\www\werg";
-        private static string system_path = @"\system";
-        private static string updates_file = @"\system\update\updates.xml";
+        private static string system_path = @"/system";
+        private static string updates_file = @"/system/update/updates.xml";
         private static List<string> arPaths = new List<string>();
         private static Dictionary<string, string> arFiles = new Dictionary<string,string>();
         private static List<string> arExclude = new List<string>();
