@@ -27,6 +27,7 @@ namespace FennoTra {
             }
             readExclude.Close();
 
+            arPaths.Add(site_root + system_path);
             foreach (string path in GetDirs(site_root + system_path)) {
                 arPaths.Add(path);
             }
@@ -103,7 +104,7 @@ namespace FennoTra {
                 
                 foreach(KeyValuePair<string, string> file in filePathAndDate) {
                     strTmpPath = file.Key;
-                    strTmpPath = strTmpPath.Replace(site_root, "").Replace(@"\", "/");
+                    strTmpPath = strTmpPath.Substring(site_root.Length).Replace(@"\", "/");
                     xmlWriter.WriteStartElement("File");
                     inc++;
                     xmlWriter.WriteAttributeString("id", inc.ToString());

@@ -10,18 +10,17 @@ namespace FennoTra.Tests {
         [Fact]
         public void WritesUpdatesXmlForNotExcludedFolders() {
             string root = Directory.CreateTempSubdirectory().FullName;
-            string work = Directory.CreateTempSubdirectory().FullName;
             foreach (string dir in new[] { "system/a/b", "system/cache", "system/update" }) {
                 Directory.CreateDirectory(Path.Combine(root, dir));
             }
-            foreach (string file in new[] { "system/a/one.php", "system/a/b/two.php", "system/cache/old.php" }) {
+            foreach (string file in new[] { "system/top.php", "system/a/one.php", "system/a/b/two.php", "system/cache/old.php" }) {
                 File.WriteAllText(Path.Combine(root, file), file);
             }
-            File.WriteAllText(Path.Combine(work, "exclude.txt"), "cache\n\n");
+            File.WriteAllText(Path.Combine(root, "exclude.txt"), "cache\n\n");
 
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = work, RedirectStandardInput = true, RedirectStandardOutput = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "CMF2CMS.Updater.dll"));
-            start.ArgumentList.Add(root);
+            start.ArgumentList.Add(".");
             using Process process = Process.Start(start);
             process.StandardInput.Close();
             string output = process.StandardOutput.ReadToEnd();
@@ -31,8 +30,8 @@ namespace FennoTra.Tests {
             XElement update = XElement.Load(Path.Combine(root, "system/update/updates.xml"));
             Assert.Equal("0.1", update.Element("UpdateSign").Attribute("version").Value);
             var files = update.Element("Files").Elements("File").ToList();
-            Assert.Equal(new[] { "/system/a/b/two.php", "/system/a/one.php" }, files.Select(f => f.Attribute("name").Value).OrderBy(n => n, StringComparer.Ordinal));
-            Assert.Equal(new[] { "1", "2" }, files.Select(f => f.Attribute("id").Value));
+            Assert.Equal(new[] { "/system/a/b/two.php", "/system/a/one.php", "/system/top.php" }, files.Select(f => f.Attribute("name").Value).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(new[] { "1", "2", "3" }, files.Select(f => f.Attribute("id").Value));
             XElement one = files.Single(f => f.Attribute("name").Value == "/system/a/one.php");
             Assert.Equal(File.GetLastWriteTime(Path.Combine(root, "system/a/one.php")).ToString(), one.Attribute("date").Value);
         }
