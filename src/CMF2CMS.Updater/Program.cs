@@ -15,14 +15,14 @@ namespace FennoTra {
         static void Main(string[] args) {
             
             if (args.Length == 1 && args[0].Length > 0) {
-                site_root = args[0].ToString();
+                site_root = args[0];
             }
             
             string strExclude;
             StreamReader readExclude = new StreamReader("exclude.txt");
             while ((strExclude = readExclude.ReadLine()) != null) {
                 if (strExclude.Length > 0) {
-                    arExclude.Add(strExclude ?? "");
+                    arExclude.Add(strExclude);
                 }
             }
             readExclude.Close();
@@ -103,8 +103,7 @@ namespace FennoTra {
                 xmlWriter.WriteStartElement("Files");
                 
                 foreach(KeyValuePair<string, string> file in filePathAndDate) {
-                    strTmpPath = file.Key;
-                    strTmpPath = strTmpPath.Substring(site_root.Length).Replace(@"\", "/");
+                    strTmpPath = file.Key.Substring(site_root.Length).Replace(@"\", "/");
                     xmlWriter.WriteStartElement("File");
                     inc++;
                     xmlWriter.WriteAttributeString("id", inc.ToString());
